@@ -129,11 +129,17 @@ public class JobTests : IDisposable
     [Fact]
     public async Task AFeedThatCannotBeFetchedIsLoggedAndLeavesItsGridEmptyAndTheLoadingScreenShown()
     {
-        List<GameObject> roots = Load("https://api.npoint.io/9d1820fa1ac3ca1dd252=file://" + Repo + "/stubs/npoint/missing;" + Feeds);
+        List<GameObject> roots = Load(Feeds);
+        Run(roots, "click Anime/primaryGrid/0/button", "click Anime/Save", "click Apps/primaryGrid/0/button", "click Apps/Save");
+
+        roots = Load("https://api.npoint.io/9d1820fa1ac3ca1dd252=file://" + Repo + "/stubs/npoint/missing;" + Feeds);
         Assert.Contains("Failed to fetch art data due to network fault", errors.ToString());
         Assert.Empty(Tiles(roots, "Anime/primaryGrid"));
         Assert.Equal(20, Tiles(roots, "Apps/primaryGrid").Length);
         Assert.True(Scene.Find(roots, "Utils/loadingScreen").activeSelf);
+        // the favourites saved before stay listed
+        Run(roots, "click Anime/Saved");
+        Assert.Single(Tiles(roots, "Anime/savedGrid"));
 
         using (var server = new HttpListener())
         {
@@ -152,6 +158,8 @@ public class JobTests : IDisposable
         }
         Assert.Contains("Failed to fetch art data, response code 404.\nResponse:\nno such bin", errors.ToString());
         Assert.Empty(Tiles(roots, "Apps/primaryGrid"));
+        Run(roots, "click Apps/Saved");
+        Assert.Single(Tiles(roots, "Apps/savedGrid"));
     }
 
     static int FreePort()

@@ -47,6 +47,8 @@ namespace Dataset.Anime
 
         private IEnumerator Start()
         {
+            // The saved count loads before the fetch, so favourites show even when it fails.
+            size_anime = PlayerPrefs.GetInt("size_anime", 0);
             using (UnityWebRequest webRequest = UnityWebRequest.Get("https://api.npoint.io/9d1820fa1ac3ca1dd252"))
             {
                 yield return webRequest.SendWebRequest();
@@ -72,8 +74,6 @@ namespace Dataset.Anime
 
         public void ProcessJson(string jsonString)
         {
-            // The saved count loads with the feed; a failed fetch leaves it at 0.
-            size_anime = PlayerPrefs.GetInt("size_anime", 0);
             JsonData jsonvale = LitJson.JsonMapper.ToObject(jsonString);
 
             anime_list = new AnimeClass();

@@ -48,6 +48,8 @@ namespace Dataset.Apps
 
         private IEnumerator Start()
         {
+            // The saved count is loaded before the fetch, so it holds even when the fetch fails.
+            size_app = PlayerPrefs.GetInt("size_app", 0);
             using (UnityWebRequest webRequest = UnityWebRequest.Get("https://api.npoint.io/7b8a74363acd694ecac1"))
             {
                 yield return webRequest.SendWebRequest();
@@ -74,8 +76,6 @@ namespace Dataset.Apps
 
         public void ProcessJson(string jsonString)
         {
-            // The saved count is loaded with the feed, so it stays 0 when the fetch fails.
-            size_app = PlayerPrefs.GetInt("size_app", 0);
             JsonData jsonvale = LitJson.JsonMapper.ToObject(jsonString);
 
             app_list = new AppClass();

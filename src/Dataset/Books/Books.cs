@@ -21,8 +21,8 @@ namespace Dataset.Books
         [SerializeField] private GameObject savedGrid;
         [SerializeField] private GameObject dataPrefab;
         /// <summary>
-        /// Count of saved books; it is read back from the "size_book" key in ProcessJson, so it
-        /// stays 0 until a fetch succeeds.
+        /// Count of saved books; it is read back from the "size_book" key in Start, before the
+        /// fetch.
         /// </summary>
         int size_book = 0;
         public BookClass book_list;
@@ -37,6 +37,8 @@ namespace Dataset.Books
 
         private IEnumerator Start()
         {
+            // Favourites are loaded before the fetch, so a failed fetch still lists them.
+            size_book = PlayerPrefs.GetInt("size_book", 0);
             using (UnityWebRequest webRequest = UnityWebRequest.Get("https://api.npoint.io/feaf73557f64839b2fb4"))
             {
                 yield return webRequest.SendWebRequest();
@@ -65,9 +67,6 @@ namespace Dataset.Books
 
         public void ProcessJson(string jsonString)
         {
-            // Favourites are loaded here rather than in Start, so a failed fetch leaves size_book
-            // at 0 and the saved grid shows empty.
-            size_book = PlayerPrefs.GetInt("size_book", 0);
             JsonData jsonvale = LitJson.JsonMapper.ToObject(jsonString);
 
             book_list = new BookClass();

@@ -76,6 +76,8 @@ namespace Dataset.Movies
         /// </summary>
         IEnumerator Start()
         {
+            // The saved count is restored here, before the fetch and any save can happen.
+            size_movie = PlayerPrefs.GetInt("size_movie", 0);
             // using the url to request for the data
             using (UnityEngine.Networking.UnityWebRequest webRequest = UnityEngine.Networking.UnityWebRequest.Get("https://api.npoint.io/19012a12050383b77ca7"))
             {
@@ -113,8 +115,6 @@ namespace Dataset.Movies
         // function to process json and pass the data to the internal arrays
         public void ProcessJson(string jsonString)
         {
-            // The saved count is restored here, before any save can happen.
-            size_movie = PlayerPrefs.GetInt("size_movie", 0);
             // json instance
             JsonData data = JsonMapper.ToObject(jsonString);
             // Replaces any earlier lists.

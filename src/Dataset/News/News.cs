@@ -74,6 +74,8 @@ namespace Dataset.News
         /// </summary>
         IEnumerator Start()
         {
+            // The saved count is loaded before the fetch, so it holds whether or not it succeeds.
+            size_news = PlayerPrefs.GetInt("size_news", 0);
             // using the url to request for the data
             using (UnityEngine.Networking.UnityWebRequest webRequest = UnityEngine.Networking.UnityWebRequest.Get("https://api.npoint.io/b39dfbed43a4e1dab29e"))
             {
@@ -111,9 +113,6 @@ namespace Dataset.News
         // function to process json and pass the data to the internal arrays
         public void ProcessJson(string jsonString)
         {
-            // The saved count is loaded here, so saving depends on a successful fetch having
-            // happened first.
-            size_news = PlayerPrefs.GetInt("size_news", 0);
             // json instance
             JsonData data = JsonMapper.ToObject(jsonString);
             // Replaces any earlier lists, which makes indices held by existing tiles point to new

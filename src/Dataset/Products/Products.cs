@@ -65,6 +65,9 @@ namespace Dataset.Products
         /// </summary>
         IEnumerator Start()
         {
+            // The saved count is read before the fetch, so a failed fetch keeps the favourites. It
+            // defaults to 0 when the key has never been written.
+            size_product = PlayerPrefs.GetInt("size_product", 0);
 
             // using the url to request for the data
             using (UnityEngine.Networking.UnityWebRequest webRequest = UnityEngine.Networking.UnityWebRequest.Get("https://api.npoint.io/7dfc5cf1bcf39cc24fca"))
@@ -105,9 +108,6 @@ namespace Dataset.Products
         // function to process json and pass the data to the internal arrays
         public void ProcessJson(string jsonString)
         {
-            // The saved count is read here rather than in SaveItemFunction, so saving relies on
-            // the feed having loaded first. It defaults to 0 when the key has never been written.
-            size_product = PlayerPrefs.GetInt("size_product", 0);
             // json instance
             JsonData data = JsonMapper.ToObject(jsonString);
             // A fresh instance on every call drops any earlier lists, so indices from old tiles
