@@ -74,10 +74,10 @@ namespace Dataset.Anime
 
         public void ProcessJson(string jsonString)
         {
-            JsonData jsonvale = LitJson.JsonMapper.ToObject(jsonString);
+            JsonData jsonData = LitJson.JsonMapper.ToObject(jsonString);
 
             anime_list = new AnimeClass();
-            dataLength = jsonvale["anime"].Count;
+            dataLength = jsonData["anime"].Count;
             anime_list.anime_title = new System.Collections.ArrayList();
             anime_list.anime_release = new System.Collections.ArrayList();
             anime_list.anime_type = new System.Collections.ArrayList();
@@ -92,14 +92,14 @@ namespace Dataset.Anime
             {
                 for (int i = 0; i < 25; i++)
                 {
-                    anime_list.anime_title.Add(jsonvale["anime"][count_list[i]]["anime_title"].ToString());
+                    anime_list.anime_title.Add(jsonData["anime"][count_list[i]]["anime_title"].ToString());
                     // The feed key is anime_released, stored in anime_release.
-                    anime_list.anime_release.Add(jsonvale["anime"][count_list[i]]["anime_released"].ToString());
-                    anime_list.anime_image.Add(jsonvale["anime"][count_list[i]]["anime_image"].ToString());
-                    anime_list.anime_genre.Add(jsonvale["anime"][count_list[i]]["anime_genre"].ToString());
-                    anime_list.anime_description.Add(jsonvale["anime"][count_list[i]]["anime_description"].ToString());
-                    anime_list.anime_url.Add(jsonvale["anime"][count_list[i]]["anime_url"].ToString());
-                    anime_list.anime_type.Add(jsonvale["anime"][count_list[i]]["anime_type"].ToString());
+                    anime_list.anime_release.Add(jsonData["anime"][count_list[i]]["anime_released"].ToString());
+                    anime_list.anime_image.Add(jsonData["anime"][count_list[i]]["anime_image"].ToString());
+                    anime_list.anime_genre.Add(jsonData["anime"][count_list[i]]["anime_genre"].ToString());
+                    anime_list.anime_description.Add(jsonData["anime"][count_list[i]]["anime_description"].ToString());
+                    anime_list.anime_url.Add(jsonData["anime"][count_list[i]]["anime_url"].ToString());
+                    anime_list.anime_type.Add(jsonData["anime"][count_list[i]]["anime_type"].ToString());
 
                 }
             }

@@ -76,10 +76,10 @@ namespace Dataset.Apps
 
         public void ProcessJson(string jsonString)
         {
-            JsonData jsonvale = LitJson.JsonMapper.ToObject(jsonString);
+            JsonData jsonData = LitJson.JsonMapper.ToObject(jsonString);
 
             app_list = new AppClass();
-            dataLength = jsonvale["trending_apps"].Count;
+            dataLength = jsonData["trending_apps"].Count;
             app_list.app_name = new System.Collections.ArrayList();
             app_list.app_size = new System.Collections.ArrayList();
             app_list.app_logo = new System.Collections.ArrayList();
@@ -97,14 +97,14 @@ namespace Dataset.Apps
                 // same length.
                 for (int i = 0; i < 20; i++)
                 {
-                    app_list.app_name.Add(jsonvale["trending_apps"][count_list[i]]["app_name"].ToString());
-                    app_list.app_size.Add(jsonvale["trending_apps"][count_list[i]]["app_size"].ToString());
-                    app_list.app_logo.Add(jsonvale["trending_apps"][count_list[i]]["app_logo"].ToString());
-                    app_list.app_description.Add(jsonvale["trending_apps"][count_list[i]]["app_description"].ToString());
-                    app_list.app_url.Add(jsonvale["trending_apps"][count_list[i]]["app_url"].ToString());
-                    app_list.app_imageA.Add(jsonvale["trending_apps"][count_list[i]]["app_imageA"].ToString());
-                    app_list.app_imageB.Add(jsonvale["trending_apps"][count_list[i]]["app_imageB"].ToString());
-                    app_list.app_imageC.Add(jsonvale["trending_apps"][count_list[i]]["app_imageC"].ToString());
+                    app_list.app_name.Add(jsonData["trending_apps"][count_list[i]]["app_name"].ToString());
+                    app_list.app_size.Add(jsonData["trending_apps"][count_list[i]]["app_size"].ToString());
+                    app_list.app_logo.Add(jsonData["trending_apps"][count_list[i]]["app_logo"].ToString());
+                    app_list.app_description.Add(jsonData["trending_apps"][count_list[i]]["app_description"].ToString());
+                    app_list.app_url.Add(jsonData["trending_apps"][count_list[i]]["app_url"].ToString());
+                    app_list.app_imageA.Add(jsonData["trending_apps"][count_list[i]]["app_imageA"].ToString());
+                    app_list.app_imageB.Add(jsonData["trending_apps"][count_list[i]]["app_imageB"].ToString());
+                    app_list.app_imageC.Add(jsonData["trending_apps"][count_list[i]]["app_imageC"].ToString());
 
                 }
             }

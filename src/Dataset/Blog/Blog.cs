@@ -65,10 +65,10 @@ namespace Dataset.Blog
 
         public void ProcessJson(string jsonString)
         {
-            JsonData jsonvale = LitJson.JsonMapper.ToObject(jsonString);
+            JsonData jsonData = LitJson.JsonMapper.ToObject(jsonString);
 
             blogs_list = new BlogClass();
-            dataLength = jsonvale["blog_posts"].Count;
+            dataLength = jsonData["blog_posts"].Count;
             blogs_list.blog_title = new System.Collections.ArrayList();
             blogs_list.blog_pdf = new System.Collections.ArrayList();
             blogs_list.blog_image = new System.Collections.ArrayList();
@@ -80,10 +80,10 @@ namespace Dataset.Blog
                 // stored as blog_image.
                 for (int i = 0; i < dataLength; i++)
                 {
-                    blogs_list.blog_title.Add(jsonvale["blog_posts"][i]["blog_title"].ToString());
-                    blogs_list.blog_pdf.Add(jsonvale["blog_posts"][i]["blog_pdf"].ToString());
-                    blogs_list.blog_image.Add(jsonvale["blog_posts"][i]["blog_cover"].ToString());
-                    blogs_list.blog_category.Add(jsonvale["blog_posts"][i]["category"].ToString());
+                    blogs_list.blog_title.Add(jsonData["blog_posts"][i]["blog_title"].ToString());
+                    blogs_list.blog_pdf.Add(jsonData["blog_posts"][i]["blog_pdf"].ToString());
+                    blogs_list.blog_image.Add(jsonData["blog_posts"][i]["blog_cover"].ToString());
+                    blogs_list.blog_category.Add(jsonData["blog_posts"][i]["category"].ToString());
                 }
             }
         }

@@ -67,10 +67,10 @@ namespace Dataset.Books
 
         public void ProcessJson(string jsonString)
         {
-            JsonData jsonvale = LitJson.JsonMapper.ToObject(jsonString);
+            JsonData jsonData = LitJson.JsonMapper.ToObject(jsonString);
 
             book_list = new BookClass();
-            dataLength = jsonvale["ebooks"].Count;
+            dataLength = jsonData["ebooks"].Count;
             book_list.book_title = new System.Collections.ArrayList();
             book_list.book_author = new System.Collections.ArrayList();
             book_list.book_rating = new System.Collections.ArrayList();
@@ -86,12 +86,12 @@ namespace Dataset.Books
             {
                 for (int i = 0; i < 25; i++)
                 {
-                    book_list.book_title.Add(jsonvale["ebooks"][count_list[i]]["book_title"].ToString());
-                    book_list.book_author.Add(jsonvale["ebooks"][count_list[i]]["book_author"].ToString());
-                    book_list.book_rating.Add(jsonvale["ebooks"][count_list[i]]["book_rating"].ToString());
-                    book_list.book_image.Add(jsonvale["ebooks"][count_list[i]]["book_image"].ToString());
-                    book_list.book_description.Add(jsonvale["ebooks"][count_list[i]]["book_description"].ToString());
-                    book_list.book_url.Add(jsonvale["ebooks"][count_list[i]]["book_url"].ToString());
+                    book_list.book_title.Add(jsonData["ebooks"][count_list[i]]["book_title"].ToString());
+                    book_list.book_author.Add(jsonData["ebooks"][count_list[i]]["book_author"].ToString());
+                    book_list.book_rating.Add(jsonData["ebooks"][count_list[i]]["book_rating"].ToString());
+                    book_list.book_image.Add(jsonData["ebooks"][count_list[i]]["book_image"].ToString());
+                    book_list.book_description.Add(jsonData["ebooks"][count_list[i]]["book_description"].ToString());
+                    book_list.book_url.Add(jsonData["ebooks"][count_list[i]]["book_url"].ToString());
 
                 }
             }
