@@ -218,7 +218,7 @@ namespace Dataset.Movies
         {
 
             // iterations
-            for (int loop1 = 0; loop1 < _length; loop1++)
+            for (int i = 0; i < _length; i++)
             {
 
                 // first, instantiate our dataprefab to access later on
@@ -241,10 +241,10 @@ namespace Dataset.Movies
                         if (_length > 0)
                         {
                             // pass the saved image link
-                            StartCoroutine(oracleUtils.SetImage(PlayerPrefs.GetString("movie_image" + loop1.ToString()), instance.button.GetComponent<Image>()));
+                            StartCoroutine(oracleUtils.SetImage(PlayerPrefs.GetString("movie_image" + i.ToString()), instance.button.GetComponent<Image>()));
 
                             // pass the url to the local string
-                            string URL = PlayerPrefs.GetString("movie_url" + loop1.ToString());
+                            string URL = PlayerPrefs.GetString("movie_url" + i.ToString());
                             // add a listener to the prefab's button component
                             instance.button.onClick.AddListener(() => { Application.OpenURL(URL.ToString()); });
                         }
@@ -254,10 +254,10 @@ namespace Dataset.Movies
            
 
                         // we call the setimage coroutine to set the image downloaded
-                        StartCoroutine(oracleUtils.SetImage(movie_list.movie_image[loop1].ToString(), instance.button.GetComponent<Image>()));
+                        StartCoroutine(oracleUtils.SetImage(movie_list.movie_image[i].ToString(), instance.button.GetComponent<Image>()));
 
                         // temporary number, for passing
-                        int x = loop1;
+                        int x = i;
 
                         // lastly,  add a button listener for the prefab, this is used for onclick, and then
                         // calls the click on item function and passes the list number

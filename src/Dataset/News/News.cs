@@ -209,7 +209,7 @@ namespace Dataset.News
         {
 
             // iterations
-            for (int loop1 = 0; loop1 < _length; loop1++)
+            for (int i = 0; i < _length; i++)
             {
 
                 // first, instantiate our dataprefab to access later on
@@ -233,13 +233,13 @@ namespace Dataset.News
                         if (_length > 0)
                         {
                             // pass the saved data if not set
-                            instance.title.text = PlayerPrefs.GetString("news_title" + loop1.ToString());
+                            instance.title.text = PlayerPrefs.GetString("news_title" + i.ToString());
 
                             // pass the saved image link
-                            StartCoroutine(oracleUtils.SetImage(PlayerPrefs.GetString("news_image" + loop1.ToString()), instance.image));
+                            StartCoroutine(oracleUtils.SetImage(PlayerPrefs.GetString("news_image" + i.ToString()), instance.image));
 
                             // pass the url to the local string
-                            string URL = PlayerPrefs.GetString("news_url" + loop1.ToString());
+                            string URL = PlayerPrefs.GetString("news_url" + i.ToString());
                             // add a listener to the prefab's button component
                             instance.button.onClick.AddListener(() => { Application.OpenURL(URL.ToString()); });
                         }
@@ -247,14 +247,14 @@ namespace Dataset.News
                     else
                     {
                         // if the save panel is hidden, start copying from the jsondata
-                        instance.title.text = news_list.news_title[loop1].ToString();
+                        instance.title.text = news_list.news_title[i].ToString();
 
 
                         // we call the setimage coroutine to set the image downloaded
-                        StartCoroutine(oracleUtils.SetImage(news_list.news_image[loop1].ToString(), instance.image));
+                        StartCoroutine(oracleUtils.SetImage(news_list.news_image[i].ToString(), instance.image));
 
                         // temporary number, for passing
-                        int x = loop1;
+                        int x = i;
 
                         // lastly,  add a button listener for the prefab, this is used for onclick, and then
                         // calls the click on item function and passes the list number

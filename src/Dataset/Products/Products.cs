@@ -219,7 +219,7 @@ namespace Dataset.Products
         {
 
             // iterations
-            for (int loop1 = 0; loop1 < _length; loop1++)
+            for (int i = 0; i < _length; i++)
             {
 
                 // first, instantiate our dataprefab to access later on
@@ -243,15 +243,15 @@ namespace Dataset.Products
                         if (_length > 0)
                         {
                             // pass the saved data if not set
-                            instance.title.text = PlayerPrefs.GetString("product_name" + loop1.ToString());
+                            instance.title.text = PlayerPrefs.GetString("product_name" + i.ToString());
                             // pass the saved data if not set
-                            instance.price.text = PlayerPrefs.GetString("product_price" + loop1.ToString());
+                            instance.price.text = PlayerPrefs.GetString("product_price" + i.ToString());
 
                             // pass the saved image link
-                            StartCoroutine(oracleUtils.SetImage(PlayerPrefs.GetString("product_imageA" + loop1.ToString()), instance.image));
+                            StartCoroutine(oracleUtils.SetImage(PlayerPrefs.GetString("product_imageA" + i.ToString()), instance.image));
 
                             // pass the url to the local string
-                            string URL = PlayerPrefs.GetString("product_url" + loop1.ToString());
+                            string URL = PlayerPrefs.GetString("product_url" + i.ToString());
                             // add a listener to the prefab's button component
                             instance.button.onClick.AddListener(() => { Application.OpenURL(URL.ToString()); });
                         }
@@ -259,15 +259,15 @@ namespace Dataset.Products
                     else
                     {
                         // if the save panel is hidden, start copying from the jsondata
-                        instance.title.text = product_list.product_name[loop1].ToString();
+                        instance.title.text = product_list.product_name[i].ToString();
                         // start copying from the jsondata
-                        instance.price.text = product_list.product_price[loop1].ToString();
+                        instance.price.text = product_list.product_price[i].ToString();
 
                         // we call the setimage coroutine to set the image downloaded
-                        StartCoroutine(oracleUtils.SetImage(product_list.product_imageA[loop1].ToString(), instance.image));
+                        StartCoroutine(oracleUtils.SetImage(product_list.product_imageA[i].ToString(), instance.image));
 
                         // temporary number, for passing
-                        int x = loop1;
+                        int x = i;
 
                         // lastly,  add a button listener for the prefab, this is used for onclick, and then
                         // calls the click on item function and passes the list number
