@@ -126,13 +126,12 @@ namespace Dataset.Anime
             AnimeType.text = "Type: " + anime_list.anime_type[index].ToString();
             AnimeDescription.text = anime_list.anime_description[index].ToString();
 
-            var m_index = index;
             // SaveItemButton stores whichever entry this index points to.
             main.selected_item = index;
 
             // Clearing first stops older listeners from opening earlier URLs.
             WatchThisAnime.onClick.RemoveAllListeners();
-            WatchThisAnime.onClick.AddListener(delegate { OpenURL(m_index); });
+            WatchThisAnime.onClick.AddListener(delegate { OpenURL(index); });
             oracleUtils.SetMenuBars(6);
         }
         public void OpenURL(int index)
@@ -174,7 +173,7 @@ namespace Dataset.Anime
                 }
                 else
                 {
-                    ObjectPooling.Despawn(newData.gameObject);
+                    ObjectPooling.Despawn(newData);
                 }
             }
             oracleUtils.RandomizeList("AnimePrefab", _length);

@@ -132,12 +132,11 @@ namespace Dataset.Apps
             AppTitle.text = app_list.app_name[index].ToString() + "\nSize: " + app_list.app_size[index].ToString();
             AppDescription.text = app_list.app_description[index].ToString();
 
-            var m_index = index;
             main.selected_item = index;
 
             // Removing first keeps one listener, so only the current app's URL opens.
             InstallThisApp.onClick.RemoveAllListeners();
-            InstallThisApp.onClick.AddListener(delegate { OpenURL(m_index); });
+            InstallThisApp.onClick.AddListener(delegate { OpenURL(index); });
             oracleUtils.SetMenuBars(3);
         }
         public void OpenURL(int index)
@@ -184,7 +183,7 @@ namespace Dataset.Apps
                 }
                 else
                 {
-                    ObjectPooling.Despawn(newData.gameObject);
+                    ObjectPooling.Despawn(newData);
                 }
             }
             oracleUtils.RandomizeList("AppsPrefab", _length);

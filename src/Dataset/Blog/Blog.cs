@@ -115,7 +115,7 @@ namespace Dataset.Blog
                 }
                 else
                 {
-                    ObjectPooling.Despawn(newData.gameObject);
+                    ObjectPooling.Despawn(newData);
                 }
             }
             oracleUtils.RandomizeList("BlogPrefab", _length);

@@ -118,15 +118,13 @@ namespace Dataset.Books
             BookRating.text = "Pages: " + book_list.book_rating[index].ToString();
             BookDescription.text = book_list.book_description[index].ToString();
 
-            var m_index = index;
             // SaveItemButton reads this to know which book to store.
             main.selected_item = index;
 
             // Clearing first keeps a single listener; otherwise every earlier book's URL would
             // open too.
             BorrowThisBook.onClick.RemoveAllListeners();
-            // The index is copied so the delegate keeps this call's value.
-            BorrowThisBook.onClick.AddListener(delegate { OpenURL(m_index); });
+            BorrowThisBook.onClick.AddListener(delegate { OpenURL(index); });
             oracleUtils.SetMenuBars(5);
         }
         public void OpenURL(int index)
@@ -174,7 +172,7 @@ namespace Dataset.Books
                 {
                     // A pooled object lacking BooksPrefab goes back to the pool instead of staying
                     // in the grid.
-                    ObjectPooling.Despawn(newData.gameObject);
+                    ObjectPooling.Despawn(newData);
                 }
             }
             oracleUtils.RandomizeList("BooksPrefab", _length);

@@ -189,15 +189,12 @@ namespace Dataset.Movies
             MovieRating.text = "Rating: " +movie_list.movie_rating[index].ToString();
             MovieDescription.text = movie_list.movie_description[index].ToString();
 
-            // temp int
-            int x = index;
-
-            // pass the temp index to the main, for use with onclick reference
+            // pass the index to the main, for use with onclick reference
             main.selected_item = index;
 
             // for the watch button, that calls the open url function and pass the url
             WatchThisMovie.onClick.RemoveAllListeners();
-            WatchThisMovie.onClick.AddListener(() => OpenURL(x));
+            WatchThisMovie.onClick.AddListener(() => OpenURL(index));
 
             // 4 is the menu-bar index for movies.
             oracleUtils.SetMenuBars(4);
@@ -246,7 +243,7 @@ namespace Dataset.Movies
                             // pass the url to the local string
                             string URL = PlayerPrefs.GetString("movie_url" + i.ToString());
                             // add a listener to the prefab's button component
-                            instance.button.onClick.AddListener(() => { Application.OpenURL(URL.ToString()); });
+                            instance.button.onClick.AddListener(() => { Application.OpenURL(URL); });
                         }
                     }
                     else
@@ -268,7 +265,7 @@ namespace Dataset.Movies
                 else
                 {
                     // if all else fails, just destroy the data prefab obj
-                   ObjectPooling.Despawn(obj.gameObject);
+                   ObjectPooling.Despawn(obj);
                 }
             }
             // Shuffles the display order of the movie tiles. Indices already bound to the buttons

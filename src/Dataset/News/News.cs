@@ -178,16 +178,13 @@ namespace Dataset.News
             NewsMediaHouse.text = "Source: " + news_list.news_house[index].ToString();
             NewsDescription.text = news_list.news_description[index].ToString();
 
-            // temp int
-            int x = index;
-
-            // pass the temp index to the main, for use with onclick reference
+            // pass the index to the main, for use with onclick reference
             main.selected_item = index;
 
             // for the read full article button, that calls the open url function and pass the url
             ReadFullArticle.onClick.RemoveAllListeners();
             // Clearing first means only the current article's URL is bound to the button.
-            ReadFullArticle.onClick.AddListener(() => OpenURL(x));
+            ReadFullArticle.onClick.AddListener(() => OpenURL(index));
 
             // 0 is the menu-bar index for news.
             oracleUtils.SetMenuBars(0);
@@ -241,7 +238,7 @@ namespace Dataset.News
                             // pass the url to the local string
                             string URL = PlayerPrefs.GetString("news_url" + i.ToString());
                             // add a listener to the prefab's button component
-                            instance.button.onClick.AddListener(() => { Application.OpenURL(URL.ToString()); });
+                            instance.button.onClick.AddListener(() => { Application.OpenURL(URL); });
                         }
                     }
                     else
@@ -265,7 +262,7 @@ namespace Dataset.News
                 else
                 {
                      // if all else fails, just destroy the data prefab obj
-                   ObjectPooling.Despawn(obj.gameObject);
+                   ObjectPooling.Despawn(obj);
                 }
             }
             // Unlike the other two views, this one never calls RandomizeList, so tiles keep feed

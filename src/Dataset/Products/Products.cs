@@ -187,17 +187,13 @@ namespace Dataset.Products
             ProductPrice.text = "Price: " + product_list.product_price[index].ToString();
             ProductDescription.text = "Description:\n" + product_list.product_description[index].ToString();
 
-            // temp int
-            int x = index;
-
-            // pass the temp index to the main, for use with onclick reference
+            // pass the index to the main, for use with onclick reference
             main.selected_item = index;
 
             // for the get now button, that calls the open url function and pass the url
             GetThisProduct.onClick.RemoveAllListeners();
-            // A fresh local copy is captured for the listener. RemoveAllListeners above stops
-            // earlier items' handlers from opening too.
-            GetThisProduct.onClick.AddListener(() => OpenURL(x));
+            // RemoveAllListeners above stops earlier items' handlers from opening too.
+            GetThisProduct.onClick.AddListener(() => OpenURL(index));
 
             // 1 is the menu-bar index passed for the product view. News uses 0 and movies use 4.
             oracleUtils.SetMenuBars(1);
@@ -253,7 +249,7 @@ namespace Dataset.Products
                             // pass the url to the local string
                             string URL = PlayerPrefs.GetString("product_url" + i.ToString());
                             // add a listener to the prefab's button component
-                            instance.button.onClick.AddListener(() => { Application.OpenURL(URL.ToString()); });
+                            instance.button.onClick.AddListener(() => { Application.OpenURL(URL); });
                         }
                     }
                     else
@@ -278,7 +274,7 @@ namespace Dataset.Products
                 else
                 {
                      // if all else fails, just destroy the data prefab obj
-                   ObjectPooling.Despawn(obj.gameObject);
+                   ObjectPooling.Despawn(obj);
                 }
             }
             // Reorders the tiles in the grid after they are built, using the 20 as the count.
