@@ -13,10 +13,10 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The jobs, through the host's scene and commands, on the stubs/npoint feeds with a PlayerPrefs
-/// file of the test's own.
+/// The seven screens, through the host's scene and commands, on the stubs/npoint feeds with a
+/// PlayerPrefs file of the test's own.
 /// </summary>
-public class JobTests : IDisposable
+public class ScreenTests : IDisposable
 {
     static readonly string Repo = FindRepo(AppContext.BaseDirectory);
     static readonly string Feeds = "https://api.npoint.io=file://" + Repo + "/stubs/npoint";
@@ -35,7 +35,7 @@ public class JobTests : IDisposable
     readonly StringWriter errors = new StringWriter();
     readonly TextWriter standardError = Console.Error;
 
-    public JobTests()
+    public ScreenTests()
     {
         File.Delete(prefs);
         Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS", prefs);
