@@ -14,7 +14,7 @@ namespace OracleMain
         // 8 anime detail
         [SerializeField] private GameObject[] panels = new GameObject[10];
         public AudioSource thisSource;
-        // the feed index of the item the open detail panel shows
+        // the index, in the screen's list, of the item the open detail panel shows
         public int selected_item;
         public Color selected_color = Color.white;
         // true while the saved view is open; the screens then fill grids from PlayerPrefs
